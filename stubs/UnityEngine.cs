@@ -64,7 +64,7 @@ namespace UnityEngine {
 
 		public static void Destroy (Object o, float t = 0) {
 			if (t > 0) {
-				Loop.later.Add ((Time.time + t, o));
+				Loop.later.Add ((Time.now + t, o));
 				return;
 			}
 			if (o is GameObject g) {
@@ -149,7 +149,7 @@ namespace UnityEngine {
 	public class Coroutine {
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal float at;
+		internal double at;
 	}
 
 	public class WaitForSeconds {
@@ -161,7 +161,7 @@ namespace UnityEngine {
 	public static class Loop {
 		public const float step = 0.02f;
 		internal static List<GameObject> scene = new List<GameObject> ();
-		internal static List<(float at, Object o)> later = new List<(float, Object)> ();
+		internal static List<(double at, Object o)> later = new List<(double, Object)> ();
 		static List<Coroutine> waiting = new List<Coroutine> ();
 		static ConcurrentQueue<Action> posted = new ConcurrentQueue<Action> ();
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo> ();
@@ -177,7 +177,7 @@ namespace UnityEngine {
 
 		internal static void Resume (Coroutine c) {
 			if (!c.routine.MoveNext ()) return;
-			c.at = c.routine.Current is WaitForSeconds w ? Time.time + w.seconds : 0;
+			c.at = c.routine.Current is WaitForSeconds w ? Time.now + w.seconds : 0;
 			waiting.Add (c);
 		}
 
@@ -196,7 +196,7 @@ namespace UnityEngine {
 			Input.down = Input.next;
 			Input.next = null;
 			Time.deltaTime = step * Time.timeScale;
-			Time.time += Time.deltaTime;
+			Time.now += Time.deltaTime;
 			while (Object.FindObjectsOfType<MonoBehaviour> ().Any (b => !b.started)) Call ("Start", true);
 			Call ("FixedUpdate");
 			Call ("Update");
@@ -204,12 +204,12 @@ namespace UnityEngine {
 			waiting = new List<Coroutine> ();
 			foreach (var c in now) {
 				if (!c.owner) continue;
-				if (Time.time >= c.at - 0.0001f) Resume (c); else waiting.Add (c);
+				if (Time.now >= c.at - 1e-6) Resume (c); else waiting.Add (c);
 			}
 			GUI.drawn.Clear ();
 			Call ("OnGUI");
 			while (posted.TryDequeue (out var a)) a ();
-			foreach (var d in later.Where (d => Time.time >= d.at - 0.0001f).ToList ()) {
+			foreach (var d in later.Where (d => Time.now >= d.at - 1e-6).ToList ()) {
 				later.Remove (d);
 				if (d.o) Object.Destroy (d.o);
 			}
@@ -226,7 +226,8 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		public static float time { get; internal set; }
+		internal static double now;
+		public static float time => (float)now;
 		public static float deltaTime { get; internal set; }
 		public static float timeScale = 1;
 	}
