@@ -42,11 +42,10 @@ public static class Host {
 
 	static Slider Bar (string name, Transform parent) => Obj (name, parent).AddComponent<Slider> ();
 
-	static NavMeshAgent Walker (GameObject g, float speed) {
+	static void Walker (GameObject g, float speed) {
 		var agent = g.AddComponent<NavMeshAgent> ();
 		agent.speed = speed;
 		g.AddComponent<ControllerPetZoo> ().agent = agent;
-		return agent;
 	}
 
 	static GameObject Creature (int n, float life, float atk, float speed) {
@@ -181,7 +180,7 @@ public static class Host {
 		foreach (var t in Object.FindObjectsOfType<Text> ()) s.AppendLine (t.name + ": " + Plain (t.text));
 		foreach (var f in Object.FindObjectsOfType<InputField> ()) s.AppendLine (f.name + ": " + f.text);
 		foreach (var b in Object.FindObjectsOfType<Slider> ()) s.AppendLine (b.name + ": " + b.value.ToString ("0.0", CultureInfo.InvariantCulture));
-		s.AppendLine ("shown: " + string.Join (", ", panels.Where (p => p && p.activeInHierarchy).Select (p => p.name)));
+		s.AppendLine ("shown: " + string.Join (", ", panels.Where (p => p.activeInHierarchy).Select (p => p.name)));
 		foreach (var n in Object.FindObjectsOfType<name> ()) s.AppendLine ("label: " + Plain (n.nameText) + " at " + n.transform.position);
 		var bars = GUI.drawn.Where (d => d.texture != bloodBlack).ToList ();
 		s.AppendLine ($"health bars: {bars.Count (d => d.texture == bloodRed)} red, {bars.Count (d => d.texture == bloodGreen)} green");

@@ -126,7 +126,7 @@ namespace UnityEngine {
 		public Vector3 localScale = new Vector3 (1, 1, 1);
 		internal List<Transform> children = new List<Transform> ();
 		Transform p;
-		public Transform parent { get => p; set => SetParent (value); }
+		public Transform parent => p;
 		public void SetParent (Transform t) {
 			if (!ReferenceEquals (p, null)) p.children.Remove (this);
 			p = t;
@@ -369,10 +369,8 @@ namespace UnityEngine {
 	public class Animator : Component {
 		public Dictionary<string, int> integers = new Dictionary<string, int> ();
 		public Dictionary<string, List<StateMachineBehaviour>> states = new Dictionary<string, List<StateMachineBehaviour>> ();
-		public string state;
 		public void SetInteger (string name, int value) => integers [name] = value;
 		public void SetTrigger (string name) {
-			state = name;
 			foreach (var b in states.GetValueOrDefault (name) ?? new List<StateMachineBehaviour> ()) b.OnStateEnter (this, default, 0);
 		}
 	}
