@@ -181,14 +181,17 @@ namespace UnityEngine {
 			waiting.Add (c);
 		}
 
-		static void Call (string method, bool start = false) {
+		// Calls method on the active behaviours: Start on those not started, the rest on those started.
+		static bool Call (string method, bool start = false) {
+			bool called = false;
 			foreach (var b in Object.FindObjectsOfType<MonoBehaviour> ()) {
 				if (b.dead || !b.gameObject.activeInHierarchy || b.started == start) continue;
-				b.started = true;
+				b.started = called = true;
 				var key = (b.GetType (), method);
 				if (!methods.TryGetValue (key, out var m)) methods [key] = m = key.Item1.GetMethod (method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				m?.Invoke (b, BindingFlags.DoNotWrapExceptions, null, null, null);
 			}
+			return called;
 		}
 
 		public static void Frame () {
@@ -197,7 +200,7 @@ namespace UnityEngine {
 			Input.next = null;
 			Time.deltaTime = step * Time.timeScale;
 			Time.now += Time.deltaTime;
-			while (Object.FindObjectsOfType<MonoBehaviour> ().Any (b => !b.started)) Call ("Start", true);
+			while (Call ("Start", true)) { }
 			Call ("FixedUpdate");
 			Call ("Update");
 			var now = waiting;
