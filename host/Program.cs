@@ -73,7 +73,7 @@ public static class Host {
 		e.speed = 3;
 		e.turnCD = 8;
 		e.checkCD = 2;
-		e.checkDist = 100;
+		e.checkDist = 10;
 		e.checkPlayerDist = 12;
 		Resources.Add ("enemyTarget", e.gameObject);
 		var label = Obj ("name").AddComponent<name> ();

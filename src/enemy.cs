@@ -116,7 +116,7 @@ public class enemy : MonoBehaviour {
 		foreach (GameObject zombie in zombies) {
 			Vector3 direction = zombie.transform.position - position;
 			float curDistance = direction.sqrMagnitude;
-			if (curDistance < distance && zombie != gameObject && curDistance < checkDist) {
+			if (curDistance < distance && zombie != gameObject && curDistance < checkDist * checkDist) {
 				closest = zombie;
 				distance = curDistance;
 			}

@@ -347,9 +347,11 @@ public class gameManage : MonoBehaviour {
 	}
 
 	void Update () {
+#if UNITY_EDITOR
 		if (Input.GetKeyDown ("delete")) {
 			PlayerPrefs.DeleteAll ();
 		}
+#endif
 	}
 
 	public void coinAdd () {

@@ -227,7 +227,7 @@ public class mainManage : MonoBehaviour {
     public void btnUpgradeLife() {
         // Same precondition as speed: the button is hidden once the level reaches 10. The cost is
         // floored before it is deducted, matching the displayed price.
-        if (coinCount >= pieceCountLife[zombieLifeLevel] * zombieXS[zombieNum]) {
+        if (coinCount >= Mathf.FloorToInt(pieceCountLife[zombieLifeLevel] * zombieXS[zombieNum])) {
 
             coinCount -= Mathf.FloorToInt(pieceCountLife[zombieLifeLevel] * zombieXS[zombieNum]);
             PlayerPrefs.SetInt("coin", coinCount);
@@ -247,7 +247,7 @@ public class mainManage : MonoBehaviour {
     }
 
     public void btnUpgradeAtk() {
-        if (coinCount >= pieceCountAtk[zombieAtkLevel] * zombieXS[zombieNum]) {
+        if (coinCount >= Mathf.FloorToInt(pieceCountAtk[zombieAtkLevel] * zombieXS[zombieNum])) {
 
             coinCount -= Mathf.FloorToInt(pieceCountAtk[zombieAtkLevel] * zombieXS[zombieNum]);
             PlayerPrefs.SetInt("coin", coinCount);
@@ -354,6 +354,7 @@ public class mainManage : MonoBehaviour {
     }
 
     void Update() {
+#if UNITY_EDITOR
         if (Input.GetKeyDown(KeyCode.Delete)) {
             // Wipes every saved key, including coins, levels and name. Values already in memory
             // stay until the next Start.
@@ -363,6 +364,7 @@ public class mainManage : MonoBehaviour {
             PlayerPrefs.SetInt("coin", coinCount);
             coinText.text = string.Empty + coinCount;
         }
+#endif
     }
 
 }

@@ -130,16 +130,13 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void InsertAddsCoinsAndDeleteWipesTheSave () {
+	public void DeleteWhileTypingTheNameKeepsTheSave () {
 		Load ("main", ("coin", 5));
-		Do ("key Insert");
-		Assert.Equal (1005, PlayerPrefs.GetInt ("coin"));
-		Assert.Contains ("coinText: 1005", Lines ());
-		Do ("key Delete");
-		Assert.Equal (0, PlayerPrefs.GetInt ("coin"));
+		Do ("type Ann", "key Delete");
+		Assert.Equal (5, PlayerPrefs.GetInt ("coin"));
 		Load ("gameCity", ("level", 2));
 		Do ("key Delete");
-		Assert.Equal (0, PlayerPrefs.GetInt ("level"));
+		Assert.Equal (2, PlayerPrefs.GetInt ("level"));
 	}
 
 	[Fact]
