@@ -99,7 +99,6 @@ namespace UnityEngine {
 			return this;
 		}
 
-		public bool activeSelf => active;
 		public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive (bool value) => active = value;
 		public T GetComponent<T> () => comps.OfType<T> ().FirstOrDefault ();
