@@ -55,7 +55,7 @@ public class people : MonoBehaviour {
                     // runDist ± 3 units off.
                     transform.LookAt(zombie.transform);
 
-                    Transform temp = (Instantiate(Resources.Load("peoplePoint") as GameObject, transform.position, transform.rotation) as GameObject).transform;
+                    Transform temp = Instantiate(Resources.Load("peoplePoint") as GameObject, transform.position, transform.rotation).transform;
 
                     temp.Translate(Vector3.back * Random.Range(runDist - 3, runDist + 3));
 

@@ -100,7 +100,7 @@ public class player : MonoBehaviour {
 
 	void createZombie(){
 		
-		zombie temp = (Instantiate(zombieObj[Random.Range(0,level)], transform.position, Quaternion.identity) as GameObject).GetComponent<zombie>();
+		zombie temp = Instantiate(zombieObj[Random.Range(0,level)], transform.position, Quaternion.identity).GetComponent<zombie>();
 		temp.target = transform;
 		temp.body.material.mainTexture = zombieColor;
 		temp.isPlayer = true;
