@@ -81,12 +81,12 @@ public class enemy : MonoBehaviour {
 			
 						fireDO = true;
 						StartCoroutine (waitFireOver (7));
-					} else if (FindClosester ("people")) {
-						target = FindClosester ("people").transform;
+					} else if (FindClosest ("people")) {
+						target = FindClosest ("people").transform;
 						fireDO = true;
 						StartCoroutine (waitFireOver (6));
-					} else if (FindClosester ("Player")) {
-						target = FindClosester ("Player").transform;
+					} else if (FindClosest ("Player")) {
+						target = FindClosest ("Player").transform;
 						fireDO = true;
 						StartCoroutine (waitFireOver (7));
 					}
@@ -108,7 +108,7 @@ public class enemy : MonoBehaviour {
 		timeTemp_check = Time.time + checkCD + Random.Range (-checkCD / 2, checkCD / 2);
 	}
 
-	public GameObject FindClosester (string str) {
+	public GameObject FindClosest (string str) {
 		GameObject[] zombies = GameObject.FindGameObjectsWithTag (str);
 		float distance = Mathf.Infinity;
 		Vector3 position = transform.position;
