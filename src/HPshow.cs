@@ -49,9 +49,9 @@ public class HPshow : MonoBehaviour {
 
 	void OnGUI () {
 		if (bloodPlayDO) {
-			Vector3 vector3 = new Vector3 (transform.position.x, transform.position.y + 2, transform.position.z);
-			Vector2 vector2 = cameraOBJ.GetComponent<Camera> ().WorldToScreenPoint (vector3);
-			vector2 = new Vector2 (vector2.x, Screen.height - vector2.y);
+			Vector3 headPosition = new Vector3 (transform.position.x, transform.position.y + 2, transform.position.z);
+			Vector2 screenPosition = cameraOBJ.GetComponent<Camera> ().WorldToScreenPoint (headPosition);
+			screenPosition = new Vector2 (screenPosition.x, Screen.height - screenPosition.y);
 
 			float w = Screen.width * HPAll / 2 / 1280;
 			float h = w / 10;
@@ -61,12 +61,12 @@ public class HPshow : MonoBehaviour {
 			}
 			float w1 = w * HP / HPAll;
 
-			GUI.DrawTexture (new Rect (vector2.x - w / 2, vector2.y - h, w, h), blood_black);
+			GUI.DrawTexture (new Rect (screenPosition.x - w / 2, screenPosition.y - h, w, h), blood_black);
 
 			if (isPlayer) {
-				GUI.DrawTexture (new Rect (vector2.x - w / 2, vector2.y - h, w1, h), blood_red);
+				GUI.DrawTexture (new Rect (screenPosition.x - w / 2, screenPosition.y - h, w1, h), blood_red);
 			} else {
-				GUI.DrawTexture (new Rect (vector2.x - w / 2, vector2.y - h, w1, h), blood_green);
+				GUI.DrawTexture (new Rect (screenPosition.x - w / 2, screenPosition.y - h, w1, h), blood_green);
 			}
 		}
 	}

@@ -195,8 +195,8 @@ public class gameManage : MonoBehaviour {
 				enemyScript.zombieColor = zombieColor [i];
 			}
 			enemyScript.level = level;
-			int ff = Mathf.FloorToInt (enemyName.Length / enemyCountLevel [levelTempEnemyCount]);
-			enemyScript.nameText = enemyName [Random.Range (i * ff, i * ff + ff)] + "<color=#81C194FF><size=10>'s Zombie</size></color>";
+			int namesPerEnemy = Mathf.FloorToInt (enemyName.Length / enemyCountLevel [levelTempEnemyCount]);
+			enemyScript.nameText = enemyName [Random.Range (i * namesPerEnemy, i * namesPerEnemy + namesPerEnemy)] + "<color=#81C194FF><size=10>'s Zombie</size></color>";
 			GameObject nameInUI1 = Instantiate (nameInUI, nameInUI.transform.position, Quaternion.identity);
 			nameInUI1.GetComponent<Text>().text = enemyScript.nameText;
 			nameInUI1.SetActive (true);
